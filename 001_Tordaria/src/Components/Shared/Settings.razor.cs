@@ -1,0 +1,69 @@
+using Tordaria.Contracts;
+using Tordaria.Options;
+using Microsoft.AspNetCore.Components;
+
+namespace Tordaria.Components.Shared;
+
+public partial class Settings
+{
+    [Inject]
+    private ComponentOptions _ui { get; set; }
+
+    [Inject]
+    private IPinService _pin { get; set; }
+
+    [Inject]
+    private ISetupService _setup { get; set; }
+
+    [Inject]
+    private ISettingsService _settings { get; set; }
+
+    private ApplicationOptions _options = new();
+
+    protected override void OnInitialized()
+    {
+        _options = _settings.Read<ApplicationOptions>(key: "tordaria.application") ?? new();
+    }
+
+    private void Save()
+    {
+        _settings.Save(key: "tordaria.application", model: _options);
+    }
+
+    private void SaveDefault(string? e)
+    {
+        _setup.SetDefaultConnectionId(e);
+    }
+
+    /// <summary>
+    /// Turning the PIN off needs a successful authorization and clears the stored hash; if it
+    /// fails, nothing changes or is saved. Turning it on saves at once.
+    /// </summary>
+    private async Task UsePinChanged(bool e)
+    {
+        if(_options.UsePin && !e)
+        {
+            var verified = await _pin.AuthorizeAsync();
+            if (verified)
+            {
+                _options.UsePin = e;
+                _options.PinHash = null;
+                _settings.Save(key: "tordaria.application", model: _options);
+            }
+            return;
+        }
+
+        _options.UsePin = e;
+        _settings.Save(key: "tordaria.application", model: _options);
+    }
+
+    /// <summary>
+    /// The PIN service saves its own settings, so options are re-read afterwards to avoid
+    /// overwriting them with a stale copy on the next save.
+    /// </summary>
+    private async Task Configure()
+    {
+        await _pin.ConfigureAsync();
+        _options = _settings.Read<ApplicationOptions>(key: "tordaria.application") ?? new();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Declares EmbeddedAttribute locally so it can be applied within this assembly.
+    /// </summary>
+    internal sealed class EmbeddedAttribute: global::System.Attribute;
+}
