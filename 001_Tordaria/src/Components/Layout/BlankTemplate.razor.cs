@@ -24,6 +24,10 @@ namespace Tordaria.Components.Layout
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
+            __builder.OpenComponent<MudBlazor.MudThemeProvider>(6);
+            __builder.AddComponentParameter(7, "IsDarkMode", _isDarkMode);
+            __builder.CloseComponent();
+
             __builder.OpenComponent<MudBlazor.MudLayout>(0);
             // Setting the app bar height to zero stops MudMainContent from reserving top padding
             // for a bar this layout never draws.

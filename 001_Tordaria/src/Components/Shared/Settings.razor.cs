@@ -32,6 +32,7 @@ public partial class Settings
 
     private void SaveDefault(string? e)
     {
+        _options.DefaultConnectionId = e;
         _setup.SetDefaultConnectionId(e);
     }
 

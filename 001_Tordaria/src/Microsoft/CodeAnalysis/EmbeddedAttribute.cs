@@ -3,5 +3,5 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// Declares EmbeddedAttribute locally so it can be applied within this assembly.
     /// </summary>
-    internal sealed class EmbeddedAttribute: global::System.Attribute;
+    internal sealed partial class EmbeddedAttribute: global::System.Attribute;
 }

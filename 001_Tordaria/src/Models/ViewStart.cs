@@ -1,0 +1,5 @@
+namespace Tordaria.Models;
+
+public class ViewStart
+{
+}
