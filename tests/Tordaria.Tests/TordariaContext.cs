@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Tordaria.Contracts;
@@ -20,6 +21,7 @@ public abstract class TordariaContext : BunitContext, IAsyncLifetime
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
         Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(configuration ?? new()).Build());
+        ComponentOptions.IsServer = true;
         Services.AddTordaria(new TordariaOptions { DataFolder = DataFolder });
     }
 
@@ -29,6 +31,12 @@ public abstract class TordariaContext : BunitContext, IAsyncLifetime
     Task IAsyncLifetime.DisposeAsync() => DisposeAsync().AsTask();
 
     protected ISettingsService Settings => Services.GetRequiredService<ISettingsService>();
+
+    protected static string PinHash(string pin)
+        => Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(pin)));
+
+    protected static void Submit(IRenderedComponent<IComponent> cut, string button)
+        => cut.FindAll("button").First(x => x.TextContent.Contains(button)).Click();
 
     protected ApplicationOptions Application => Settings.Read<ApplicationOptions>("tordaria.application") ?? new();
 }

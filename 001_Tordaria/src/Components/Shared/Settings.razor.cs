@@ -20,6 +20,9 @@ public partial class Settings
 
     private ApplicationOptions _options = new();
 
+    // A refused untick leaves the checkbox ticked: a new key gives a new box that shows the value.
+    private int _pinBox;
+
     protected override void OnInitialized()
     {
         _options = _settings.Read<ApplicationOptions>(key: "tordaria.application") ?? new();
@@ -51,6 +54,7 @@ public partial class Settings
                 _options.PinHash = null;
                 _settings.Save(key: "tordaria.application", model: _options);
             }
+            _pinBox++;
             return;
         }
 
