@@ -28,7 +28,12 @@ public abstract class TordariaContext : BunitContext, IAsyncLifetime
     // MudBlazor's services dispose only asynchronously.
     Task IAsyncLifetime.InitializeAsync() => Task.CompletedTask;
 
-    Task IAsyncLifetime.DisposeAsync() => DisposeAsync().AsTask();
+    async Task IAsyncLifetime.DisposeAsync()
+    {
+        await DisposeAsync();
+        if (Directory.Exists(DataFolder))
+            Directory.Delete(DataFolder, true);
+    }
 
     protected ISettingsService Settings => Services.GetRequiredService<ISettingsService>();
 
