@@ -2,6 +2,7 @@ using Microsoft.Extensions.AI;
 using OllamaSharp;
 using OllamaSharp.Models;
 using Tordaria.Contracts;
+using Tordaria.Services;
 using Tordaria.Runtime.Ollama.Models;
 
 namespace Tordaria.Runtime.Ollama.Components;
@@ -9,35 +10,19 @@ namespace Tordaria.Runtime.Ollama.Components;
 /// <summary>
 /// The saved Ollama connections, kept by id under the key "tordaria.ollama".
 /// </summary>
-public class OllamaConnections : IConnectionProvider
+public class OllamaConnections : ConnectionStore<OllamaConnectionInfo>
 {
-    private readonly ISettingsService _settings;
     private readonly IHttpClientFactory _http;
 
     public OllamaConnections(ISettingsService settings, IHttpClientFactory http)
+        : base(settings, "tordaria.ollama")
     {
-        _settings = settings;
         _http = http;
     }
 
-    private Dictionary<string, OllamaConnectionInfo> Read()
-        => _settings.Read<Dictionary<string, OllamaConnectionInfo>>("tordaria.ollama") ?? new();
+    public override IEnumerable<(string Id, string Name)> GetConnections() => Read().Select(x => (x.Key, x.Value.Name));
 
-    /// <summary>
-    /// Saves the connection under a new id and returns that id.
-    /// </summary>
-    public string Add(OllamaConnectionInfo connection)
-    {
-        var all = Read();
-        var id = Guid.NewGuid().ToString();
-        all[id] = connection;
-        _settings.Save("tordaria.ollama", all);
-        return id;
-    }
-
-    public IEnumerable<(string Id, string Name)> GetConnections() => Read().Select(x => (x.Key, x.Value.Name));
-
-    public IChatClient? CreateChatClient(string id)
+    public override IChatClient? CreateChatClient(string id)
     {
         if (!Read().TryGetValue(id, out var c))
             return null;

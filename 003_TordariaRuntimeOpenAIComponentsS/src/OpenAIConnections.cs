@@ -4,6 +4,7 @@ using Microsoft.Extensions.AI;
 using Microsoft.Extensions.Configuration;
 using OpenAI;
 using Tordaria.Contracts;
+using Tordaria.Services;
 using Tordaria.Runtime.OpenAI.Models;
 
 namespace Tordaria.Runtime.OpenAI.Components;
@@ -12,37 +13,21 @@ namespace Tordaria.Runtime.OpenAI.Components;
 /// The saved OpenAI connections, kept by id under the key "tordaria.openai". The setting
 /// "OpenAI:Endpoint" points the clients at another server; empty means OpenAI's own.
 /// </summary>
-public class OpenAIConnections : IConnectionProvider
+public class OpenAIConnections : ConnectionStore<OpenAIConnection>
 {
-    private readonly ISettingsService _settings;
     private readonly IHttpClientFactory _http;
     private readonly IConfiguration _config;
 
     public OpenAIConnections(ISettingsService settings, IHttpClientFactory http, IConfiguration config)
+        : base(settings, "tordaria.openai")
     {
-        _settings = settings;
         _http = http;
         _config = config;
     }
 
-    private Dictionary<string, OpenAIConnection> Read()
-        => _settings.Read<Dictionary<string, OpenAIConnection>>("tordaria.openai") ?? new();
+    public override IEnumerable<(string Id, string Name)> GetConnections() => Read().Select(x => (x.Key, x.Value.Model.DisplayName));
 
-    /// <summary>
-    /// Saves the connection under a new id and returns that id.
-    /// </summary>
-    public string Add(OpenAIConnection connection)
-    {
-        var all = Read();
-        var id = Guid.NewGuid().ToString();
-        all[id] = connection;
-        _settings.Save("tordaria.openai", all);
-        return id;
-    }
-
-    public IEnumerable<(string Id, string Name)> GetConnections() => Read().Select(x => (x.Key, x.Value.Model.DisplayName));
-
-    public IChatClient? CreateChatClient(string id)
+    public override IChatClient? CreateChatClient(string id)
     {
         if (!Read().TryGetValue(id, out var c))
             return null;
