@@ -32,11 +32,14 @@ namespace Tordaria.Components.Shared
         private void dl(IDockingService.DockRequest e)
         {
             // There is no duplicate check, so the same request added twice gives two tabs.
-            _requests.Add(e);
-            _show = true;
-            // The request can arrive outside the renderer's dispatcher, so the re-render goes
-            // through InvokeAsync rather than being called directly.
-            InvokeAsync(StateHasChanged);
+            // The request can arrive outside the renderer's dispatcher, so the list change and the
+            // re-render go through InvokeAsync, where rendering and CloseAll also run.
+            InvokeAsync(() =>
+            {
+                _requests.Add(e);
+                _show = true;
+                StateHasChanged();
+            });
         }
 
         private Task CloseAll()

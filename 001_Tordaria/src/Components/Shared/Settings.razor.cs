@@ -33,10 +33,10 @@ public partial class Settings
         _settings.Save(key: "tordaria.application", model: _options);
     }
 
-    private void SaveDefault(string? e)
+    private async Task SaveDefault(string? e)
     {
         _options.DefaultConnectionId = e;
-        _setup.SetDefaultConnectionId(e);
+        await _setup.SetDefaultConnectionId(e);
     }
 
     /// <summary>
