@@ -26,7 +26,7 @@ public class WindowTests : TordariaContext
         IRenderedComponent<IComponent> popovers = Render<MudPopoverProvider>();
         var cut = Render<_ShortcutViewer>(p => p
             .Add(x => x.Category, "Application")
-            .Add(x => x.Shorcuts, Services.GetServices<IShortcut>()));
+            .Add(x => x.Shortcuts, Services.GetServices<IShortcut>()));
         cut.Find(".mud-paper").Click();
         var items = popovers.FindAll(".mud-menu-item");
         Assert.Equal(2, items.Count);

@@ -22,28 +22,28 @@ namespace Tordaria.Components.Layout
             base.OnInitialized();
         }
 
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<MudBlazor.MudThemeProvider>(6);
-            __builder.AddComponentParameter(7, "IsDarkMode", _isDarkMode);
-            __builder.CloseComponent();
+            builder.OpenComponent<MudBlazor.MudThemeProvider>(6);
+            builder.AddComponentParameter(7, "IsDarkMode", _isDarkMode);
+            builder.CloseComponent();
 
-            __builder.OpenComponent<MudBlazor.MudLayout>(0);
+            builder.OpenComponent<MudBlazor.MudLayout>(0);
             // Setting the app bar height to zero stops MudMainContent from reserving top padding
             // for a bar this layout never draws.
-            __builder.AddComponentParameter(1, "Style", "--mud-appbar-height:0");
+            builder.AddComponentParameter(1, "Style", "--mud-appbar-height:0");
 
-            __builder.AddAttribute(2, "ChildContent", (RenderFragment)(__builder2 =>
+            builder.AddAttribute(2, "ChildContent", (RenderFragment)(layout =>
             {
-                __builder2.OpenComponent<MudBlazor.MudMainContent>(3);
-                __builder2.AddAttribute(4, "ChildContent", (RenderFragment)(__builder3 =>
+                layout.OpenComponent<MudBlazor.MudMainContent>(3);
+                layout.AddAttribute(4, "ChildContent", (RenderFragment)(main =>
                 {
-                    __builder3.AddContent(5, Body);
+                    main.AddContent(5, Body);
                 }));
-                __builder2.CloseComponent();
+                layout.CloseComponent();
             }));
 
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
 
         [Inject]

@@ -13,7 +13,7 @@ namespace Tordaria.Components.Pages
 		private ComponentOptions _options { get; set; } = default!;
 
 		private IEnumerable<string>? _sections;
-		private bool _has_m { get; set; }
+		private bool _hasMiscellaneous { get; set; }
 
 		protected override void OnInitialized()
 		{
@@ -27,7 +27,7 @@ namespace Tordaria.Components.Pages
 
 			// Panels with a null or empty Section get a trailing Miscellaneous tab, shown only
 			// when one exists.
-			_has_m = _options.GetSettingsComponents().Any(x => string.IsNullOrEmpty(x.Section));
+			_hasMiscellaneous = _options.GetSettingsComponents().Any(x => string.IsNullOrEmpty(x.Section));
 		}
 	}
 }

@@ -26,17 +26,17 @@ namespace Tordaria.Components.Shared
 
         protected override void OnInitialized()
         {
-            _dock.OnDockRequest(dl);
+            _dock.OnDockRequest(AddRequest);
         }
 
-        private void dl(IDockingService.DockRequest e)
+        private void AddRequest(IDockingService.DockRequest request)
         {
             // There is no duplicate check, so the same request added twice gives two tabs.
             // The request can arrive outside the renderer's dispatcher, so the list change and the
             // re-render go through InvokeAsync, where rendering and CloseAll also run.
             InvokeAsync(() =>
             {
-                _requests.Add(e);
+                _requests.Add(request);
                 _show = true;
                 StateHasChanged();
             });
@@ -46,8 +46,8 @@ namespace Tordaria.Components.Shared
         {
             // Requesters are notified before the list is cleared. If an OnClose throws, later
             // requesters are skipped and the panel stays open.
-            foreach (var i in _requests)
-                i.OnClose();
+            foreach (var request in _requests)
+                request.OnClose();
             _show = false;
             _requests.Clear();
             StateHasChanged();
@@ -103,10 +103,10 @@ namespace Tordaria.Components.Shared
 
         private void RenderPanels(RenderTreeBuilder builder)
         {
-            foreach (IDockingService.DockRequest i in _requests)
+            foreach (IDockingService.DockRequest request in _requests)
             {
                 builder.OpenComponent<MudTabPanel>(0);
-                builder.AddComponentParameter(1, "Text", i.Title);
+                builder.AddComponentParameter(1, "Text", request.Title);
                 builder.AddComponentParameter(2, "Class", "h-100");
                 builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(b =>
                 {
@@ -114,7 +114,7 @@ namespace Tordaria.Components.Shared
                     b.AddAttribute(1, "class", "h-100 overflow-auto");
                     // Every docked component receives this component's Kernel as its Kernel
                     // parameter.
-                    b.AddContent(2, this.Render(i.Component, new Dictionary<string, object> { { "Kernel", Kernel } }));
+                    b.AddContent(2, this.Render(request.Component, new Dictionary<string, object> { { "Kernel", Kernel } }));
                     b.CloseElement();
                 }));
                 builder.CloseComponent();

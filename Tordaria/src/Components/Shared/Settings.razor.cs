@@ -33,24 +33,24 @@ public partial class Settings
         _settings.Save(key: "tordaria.application", model: _options);
     }
 
-    private async Task SaveDefault(string? e)
+    private async Task SaveDefault(string? connectionId)
     {
-        _options.DefaultConnectionId = e;
-        await _setup.SetDefaultConnectionId(e);
+        _options.DefaultConnectionId = connectionId;
+        await _setup.SetDefaultConnectionId(connectionId);
     }
 
     /// <summary>
     /// Turning the PIN off needs a successful authorization and clears the stored hash; if it
     /// fails, nothing changes or is saved. Turning it on saves at once.
     /// </summary>
-    private async Task UsePinChanged(bool e)
+    private async Task UsePinChanged(bool usePin)
     {
-        if(_options.UsePin && !e)
+        if(_options.UsePin && !usePin)
         {
             var verified = await _pin.AuthorizeAsync();
             if (verified)
             {
-                _options.UsePin = e;
+                _options.UsePin = usePin;
                 _options.PinHash = null;
                 _settings.Save(key: "tordaria.application", model: _options);
             }
@@ -58,7 +58,7 @@ public partial class Settings
             return;
         }
 
-        _options.UsePin = e;
+        _options.UsePin = usePin;
         _settings.Save(key: "tordaria.application", model: _options);
     }
 

@@ -11,7 +11,7 @@ public partial class _ShortcutViewer
 
     [Parameter]
     [EditorRequired]
-    public IEnumerable<IShortcut> Shorcuts { get; set; }
+    public IEnumerable<IShortcut> Shortcuts { get; set; }
 
     private bool _open;
     private void Toggle() => _open = !_open;
